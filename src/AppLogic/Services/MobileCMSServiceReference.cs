@@ -1,0 +1,34 @@
+using System;
+using System.ComponentModel;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.Threading.Tasks;
+using MobileCMS_DTO.Objects;
+
+namespace MobileCMSServiceReference
+{
+    [ServiceContract]
+    public interface IMobileCMSService
+    {
+        [OperationContract]
+        Task<bool> RegisterPushAsync(RegisterPushRequest request);
+    }
+
+    public class RegisterPushCompletedEventArgs : AsyncCompletedEventArgs
+    {
+        public RegisterPushCompletedEventArgs(Exception error, bool result) : base(error, false, null) => Result = result;
+
+        public bool Result { get; }
+    }
+
+    public class MobileCMSServiceClient : ClientBase<IMobileCMSService>
+    {
+        public MobileCMSServiceClient(Binding binding, EndpointAddress remoteAddress) : base(binding, remoteAddress) { }
+
+        public event EventHandler<RegisterPushCompletedEventArgs> RegisterPushCompleted;
+
+        public void RegisterPushAsync(RegisterPushRequest request) =>
+            Channel.RegisterPushAsync(request).ContinueWith(call => RegisterPushCompleted?.Invoke(this,
+                new RegisterPushCompletedEventArgs(call.Exception?.InnerException, call.IsCompletedSuccessfully && call.Result)));
+    }
+}
