@@ -4,8 +4,6 @@ using Android.Content.PM;
 using Android.Graphics;
 using Android.Media;
 using Android.OS;
-using Android.Support.V4.App;
-using Android.Text;
 using Android.Util;
 using Android.Widget;
 using Velrivel.AppLogic.Base;
@@ -109,11 +107,11 @@ namespace Velrivel.PushService
                     RegisterPushRequest registerPushRequest = new RegisterPushRequest
                     {
                         AppId = App.I.Config.AppId,
-                        PushToken = registrationId,
+                        PushToken = token,
                         Device = device,
                         BranchId = App.BranchData.GetSelectedBranchIdInt(),
                         App = "android",
-                        Hash = DataHelper.PasswordHash(device + registrationId + "android" + App.I.Config.AppId + App.BranchData.GetSelectedBranchIdInt())
+                        Hash = DataHelper.PasswordHash(device + token + "android" + App.I.Config.AppId + App.BranchData.GetSelectedBranchIdInt())
                     };
 
                     client.RegisterPushAsync(registerPushRequest);

@@ -7,26 +7,15 @@ using Android.Views;
 using Android.Widget;
 using FFImageLoading;
 using FFImageLoading.Forms.Platform;
-using Firebase.Analytics;
-using Firebase.Iid;
 using Velrivel.AppLogic.Base;
-using Velrivel.AppLogic.CRMDatabase.Calls;
-using Velrivel.AppLogic.Helper;
-using Velrivel.AppLogic.CRMDatabase.Container;
-using Velrivel.AppLogic.ViewModels;
 using Velrivel.Views.Helper;
-using Velrivel.Views.Pages;
-using Velrivel.Views.Pages.BaseModule.IntroPages;
 using GCMSharp.Client;
 using System;
 using System.IO;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using Android.Gms.Extensions;
-using Android.Locations;
 using Android.Util;
-using FormsToolkit;
  
 namespace Velrivel.App.Droid
 {

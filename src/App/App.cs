@@ -1,0 +1,6 @@
+namespace Velrivel.App
+{
+    public class App : Xamarin.Forms.Application
+    {
+    }
+}
