@@ -28,7 +28,6 @@ namespace Tests
         public AppTests()
         {
             (App.I.Config.ServiceUrl, App.I.Config.InApp, App.I.Config.AppType, Build.VERSION.SdkInt) = (address, false, AppType.Gym, 21);
-            cms.Registrations.Clear();
             Application.Install(typeof(MainActivity), typeof(GCMIntentService));
             Console.SetOut(output);
         }
@@ -93,7 +92,7 @@ namespace Tests
             Thread.Sleep(500);
             Assert.Equal("", Get("pushtoken"));
             Assert.NotEqual("", Get("deviceId"));
-            Assert.Empty(cms.Registrations);
+            Assert.False(cms.Registrations.ContainsKey(Get("deviceId")));
         }
 
         [Fact]
