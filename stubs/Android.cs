@@ -21,7 +21,6 @@ namespace Android.App
     {
         internal static ApplicationInfo Info;
         internal static Type[] Components;
-        internal static NotificationManager Notifications;
 
         public static Context Context { get; private set; }
 
@@ -31,7 +30,7 @@ namespace Android.App
             var manifest = XElement.Load(Path.Combine(AppContext.BaseDirectory, "Properties", "AndroidManifest.xml"));
             var label = manifest.Element("application").Attribute(XName.Get("label", "http://schemas.android.com/apk/res/android"));
             Info = new ApplicationInfo { PackageName = (string)manifest.Attribute("package"), Label = (string)label };
-            (Components, Notifications, Context) = (components, new NotificationManager(), new Application());
+            (Components, Context) = (components, new Application());
             Toast.Shown.Clear();
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
         }
@@ -128,7 +127,7 @@ namespace Android.Content
         public Resources Resources => new();
         public ContentResolver ContentResolver => new();
 
-        public object GetSystemService(string name) => name == NotificationService ? Application.Notifications : null;
+        public object GetSystemService(string name) => name == NotificationService ? new NotificationManager() : null;
     }
 
     public enum ActivityFlags { ClearTask, NewTask }
