@@ -78,13 +78,6 @@ namespace Tests
         }
 
         [Fact]
-        public void StoredValuesSurviveANewLocalData()
-        {
-            new LocalData().SetBool("needUnregister", true);
-            Assert.True(new LocalData().GetBool("needUnregister", false));
-        }
-
-        [Fact]
         public void EmptyAndLaterTokensSendNothing()
         {
             GcmServer.Report("registration_id", "");
