@@ -37,8 +37,7 @@ namespace Android.App
 
         public static Activity Launch()
         {
-            var main = Components.First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
-            var activity = (Activity)Activator.CreateInstance(main);
+            var activity = (Activity)Activator.CreateInstance(Context.PackageManager.GetLaunchIntentForPackage(Info.PackageName).Component);
             activity.PerformCreate(null);
             return activity;
         }
@@ -77,9 +76,9 @@ namespace Android.App
 
     public enum PendingIntentFlags { UpdateCurrent }
 
-    public class PendingIntent
+    public record PendingIntent(Intent Intent)
     {
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new();
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new(intent);
     }
 
     public enum NotificationDefaults { Vibrate }
@@ -89,7 +88,8 @@ namespace Android.App
         public string Title, Text;
         public int SmallIcon;
         public Bitmap LargeIcon;
-        public override string ToString() => $"{Title}: {Text} (small icon {SmallIcon}, large icon {LargeIcon?.Source ?? "none"})";
+        public PendingIntent ContentIntent;
+        public override string ToString() => $"{Title}: {Text} (small icon {SmallIcon}, large icon {LargeIcon?.Source ?? "none"}) opens {ContentIntent.Intent.Component.Name}";
 
         public class Builder
         {
@@ -97,7 +97,7 @@ namespace Android.App
 
             public Builder(Context context) { }
 
-            public Builder SetContentIntent(PendingIntent intent) => this;
+            public Builder SetContentIntent(PendingIntent intent) { n.ContentIntent = intent; return this; }
             public Builder SetAutoCancel(bool autoCancel) => this;
             public Builder SetSound(Uri sound) => this;
             public Builder SetDefaults(NotificationDefaults defaults) => this;
@@ -137,7 +137,9 @@ namespace Android.Content
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
 
         public Intent() { }
-        public Intent(Context packageContext, System.Type type) { }
+        public Intent(Context packageContext, System.Type type) => Component = type;
+
+        public System.Type Component { get; }
 
         public string Action { get; set; }
         public Android.Net.Uri Data { get; set; }
@@ -173,6 +175,7 @@ namespace Android.Content.PM
     public class PackageManager
     {
         public ApplicationInfo GetApplicationInfo(string packageName, int flags) => Application.Info;
+        public Intent GetLaunchIntentForPackage(string packageName) => new(Application.Context, Application.Components.First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true));
         public string GetApplicationLabel(ApplicationInfo info) => info.Label;
     }
 }

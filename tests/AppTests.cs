@@ -115,7 +115,7 @@ namespace Tests
             var shown = Push(new Bundle { ["alert"] = "Hi", ["extra"] = "{\"PI\":1}" });
             var stored = new[] { "last_msg", "last_alert", "personal_inbox_push", "show_notification_icon" }.Select(Get);
             Assert.Equal(new[] { $"alert=Hi{Environment.NewLine}extra={{\"PI\":1}}{Environment.NewLine}", "Hi", "True", "True" }, stored);
-            Assert.Contains($"Notification: Velrivel: Hi (small icon {Drawable.notify_gym}, large icon resource {Drawable.icon_large})", shown);
+            Assert.Contains($"Notification: Velrivel: Hi (small icon {Drawable.notify_gym}, large icon resource {Drawable.icon_large}) opens MainActivity", shown);
         }
 
         [Theory]

@@ -212,7 +212,7 @@ namespace Velrivel.PushService
         void CreateNotification(string title, string desc)
         {
             //Create notification
-            var notIntent = new Intent(this, typeof(Activity));
+            var notIntent = PackageManager.GetLaunchIntentForPackage(PackageName);
             // NewTask is needed to start an activity from a service context, and ClearTask
             // replaces any existing task.
             notIntent.SetFlags(ActivityFlags.NewTask | ActivityFlags.ClearTask);
