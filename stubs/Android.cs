@@ -88,8 +88,8 @@ namespace Android.App
         public string Title, Text;
         public int SmallIcon;
         public Bitmap LargeIcon;
-        public PendingIntent ContentIntent;
-        public override string ToString() => $"{Title}: {Text} (small icon {SmallIcon}, large icon {LargeIcon?.Source ?? "none"}) opens {ContentIntent.Intent.Component.Name}";
+        public Type Opens;
+        public override string ToString() => $"{Title}: {Text} (small icon {SmallIcon}, large icon {LargeIcon?.Source ?? "none"}) opens {Opens.Name}";
 
         public class Builder
         {
@@ -97,7 +97,7 @@ namespace Android.App
 
             public Builder(Context context) { }
 
-            public Builder SetContentIntent(PendingIntent intent) { n.ContentIntent = intent; return this; }
+            public Builder SetContentIntent(PendingIntent intent) { n.Opens = intent.Intent.Component; return this; }
             public Builder SetAutoCancel(bool autoCancel) => this;
             public Builder SetSound(Uri sound) => this;
             public Builder SetDefaults(NotificationDefaults defaults) => this;
@@ -137,9 +137,8 @@ namespace Android.Content
         public const string ActionGetContent = "android.intent.action.GET_CONTENT";
 
         public Intent() { }
-        public Intent(Context packageContext, System.Type type) => Component = type;
-
-        public System.Type Component { get; }
+        public Intent(Context packageContext, Type type) => Component = type;
+        public Type Component { get; }
 
         public string Action { get; set; }
         public Android.Net.Uri Data { get; set; }

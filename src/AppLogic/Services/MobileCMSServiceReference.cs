@@ -16,9 +16,7 @@ namespace MobileCMSServiceReference
 
     public class RegisterPushCompletedEventArgs : AsyncCompletedEventArgs
     {
-        public RegisterPushCompletedEventArgs(Exception error, bool result) : base(error, false, null) => Result = result;
-
-        public bool Result { get; }
+        public RegisterPushCompletedEventArgs(Exception error) : base(error, false, null) { }
     }
 
     public class MobileCMSServiceClient : ClientBase<IMobileCMSService>
@@ -29,6 +27,6 @@ namespace MobileCMSServiceReference
 
         public void RegisterPushAsync(RegisterPushRequest request) =>
             Channel.RegisterPushAsync(request).ContinueWith(call => RegisterPushCompleted?.Invoke(this,
-                new RegisterPushCompletedEventArgs(call.Exception?.InnerException, call.IsCompletedSuccessfully && call.Result)));
+                new RegisterPushCompletedEventArgs(call.Exception?.InnerException)));
     }
 }
