@@ -15,7 +15,7 @@ namespace GCMSharp.Client
 
         public static void Register(Context context, params string[] senderIds)
         {
-            GcmServer.Report("registration_id", $"{context.PackageName}:{string.Join(",", senderIds)}:{Guid.NewGuid():N}");
+            GcmServer.Report("registration_id", $"{context.PackageName}:{string.Join(",", senderIds)}:{Application.Context.GetHashCode()}");
         }
     }
 

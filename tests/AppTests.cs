@@ -78,14 +78,14 @@ namespace Tests
         }
 
         [Fact]
-        public void EmptyAndLaterTokensSendNothing()
+        public void EmptyTokenSendsNothingAndRefreshedTokenIsSent()
         {
             GcmServer.Report("registration_id", "");
-            GcmServer.Report("registration_id", "later");
             Thread.Sleep(500);
-            Assert.Equal("", Get("pushtoken"));
-            Assert.NotEqual("", Get("deviceId"));
-            Assert.False(cms.Registrations.ContainsKey(Get("deviceId")));
+            var device = Get("deviceId");
+            Assert.False(cms.Registrations.ContainsKey(device));
+            GcmServer.Report("registration_id", "refreshed");
+            Until(() => cms.Registrations.TryGetValue(device, out var token) && token == "refreshed");
         }
 
         [Fact]

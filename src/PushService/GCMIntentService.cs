@@ -38,11 +38,11 @@ namespace Velrivel.PushService
                 var isDebugable = (Application.Context.ApplicationInfo.Flags & ApplicationInfoFlags.Debuggable) == ApplicationInfoFlags.Debuggable;
 
                 var deviceId = App.LocalData.GetString("deviceId");
-                // A device id is created and the token sent only when no device id is stored yet,
-                // so later registrations skip this block.
-                if (string.IsNullOrEmpty(deviceId))
+                // A device id is created when none is stored yet, and the token is sent when it
+                // differs from the stored one, so a refreshed token reaches the server.
+                if (string.IsNullOrEmpty(deviceId) || registrationId != App.LocalData.GetString("pushtoken"))
                 {
-                    string device = Guid.NewGuid().ToString();
+                    string device = string.IsNullOrEmpty(deviceId) ? Guid.NewGuid().ToString() : deviceId;
                     // The token and device id are stored before the request is sent, so they are
                     // kept whatever the server answers.
                     App.LocalData.SetString("pushtoken", registrationId);
