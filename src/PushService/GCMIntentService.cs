@@ -56,7 +56,7 @@ namespace Velrivel.PushService
                         {
                             Toast.MakeText(context, "Error when registering for push with branch. message: " + e.Error.Message, ToastLength.Long).Show();
                         }
-                        else
+                        else if (e.Error == null)
                             Log.Info("pushtoken", "succes");
                     };
 
@@ -99,7 +99,7 @@ namespace Velrivel.PushService
                         {
                             Toast.MakeText(context, "Error when registering for push with branch. message: " + e.Error.Message, ToastLength.Long).Show();
                         }
-                        else
+                        else if (e.Error == null)
                             Log.Info("pushtoken", "succes");
                     };
 
@@ -161,7 +161,7 @@ namespace Velrivel.PushService
                 if (!string.IsNullOrEmpty(lastMessage) && lastMessage.Equals(msg.ToString()) && lastAlert.Equals(alert))
                 {
                     //Same message sent just before.. ignore and return
-                    var milliseconds = (DateTime.Now.Ticks - lastDateMessage);
+                    var milliseconds = (DateTime.Now.Ticks - lastDateMessage) / TimeSpan.TicksPerMillisecond;
                     if (milliseconds < 300000)
                         return;
                 }
